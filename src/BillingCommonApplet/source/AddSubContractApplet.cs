@@ -7,7 +7,6 @@ using System.Web.UI.WebControls;
 using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.Core.Data;
-using Welririx.Core.Events;
 using Welririx.Resources;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Events;
@@ -406,7 +405,7 @@ namespace Welririx.Billing
 									Label lblName = new Label();
 									lblName.ID = "lblNmae";
 									lblName.Text = ServerApplication.Strings.LoadLocalString("LastFirstSSNLastFour", this, new string[] {
-										identityBank.Identity.FirstName, identityBank.Identity.LastName, identityBank.Identity.IDLast4 });
+										identityBank.Identity.LastName, identityBank.Identity.FirstName, identityBank.Identity.IDLast4 });
 									lblName.Width = Unit.Pixel(AccountDirectDebitSignupApplet.m_Width);
 
 									result += gui.AddLabel(lblName, DynamicGUI.ControlAlignment.TopLeft, true);

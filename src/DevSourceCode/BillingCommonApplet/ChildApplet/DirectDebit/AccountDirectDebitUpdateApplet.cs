@@ -5,17 +5,10 @@ using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.Core.Configuration;
 using Welririx.Core.Data;
-using Welririx.Core.ServerCommon;
 using Welririx.UI.Web;
-using Welririx.UI.Web.Aspect;
-using Welririx.UI.Web.Common;
-using Welririx.UI.Web.Composition;
 using Welririx.UI.Web.Controls;
-using Welririx.UI.Web.DynamicGUI;
 using Welririx.UI.Web.Events;
 using Welririx.Resources;
-using Welririx.Workflow;
-using Welririx.UI.Web.Data;
 using System.ServiceModel;
 using Control = System.Web.UI.Control;
 using Unit = System.Web.UI.WebControls.Unit;
@@ -973,6 +966,7 @@ namespace Welririx.Billing
                 int nStart = key.IndexOf(Moniker);
                 key = key.Substring(nStart + Moniker.Length);
                 iAccountDD.IdentityBankingInformation.IdentityBankingKey = Converter.CastToInt(key);
+                result += iAccountDD.IdentityBankingInformation.LoadByKey();
             }
             else
             {

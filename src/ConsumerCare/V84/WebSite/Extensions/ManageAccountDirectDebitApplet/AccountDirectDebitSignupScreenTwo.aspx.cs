@@ -13,8 +13,8 @@ namespace Welririx.Billing
 	{
         protected HtmlForm frmAddBankAccount;
 		protected UserControlContainer uccMain;
-		protected UserControlContainer uccBankingFields;
-		protected NavigationBar navAddBankAccount;
+		protected UserControlContainer uccAccountDirectDebitFields;
+		protected NavigationBar navSignupTwo;
 
 		protected void Page_Load(object sender, EventArgs e)
 		{

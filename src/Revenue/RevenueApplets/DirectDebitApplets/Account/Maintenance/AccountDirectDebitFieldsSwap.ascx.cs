@@ -11,13 +11,13 @@ namespace Welririx.Billing {
         protected EditBox ebBranch;
         protected EditBox ebAccountName;
         protected EditBox ebAccountNo;
-        protected EditBox edEffective;
+        protected EditBox ebEffectiveDate;
         protected EditBox ebTransmit;
         protected DropDownBox ddbAccountType;
         protected DropDownBox ddbStatus;
         protected EditBox ebDirectDebitExpireDate;
         protected EditBox ebExpireReason;
-        protected CheckBox cbIncludeDonation;
+        protected CheckBox includeDonation;
 
         protected void Page_Load(object sender, EventArgs e) { }
     }

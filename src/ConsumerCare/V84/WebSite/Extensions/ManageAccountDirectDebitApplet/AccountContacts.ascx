@@ -1,0 +1,2 @@
+<%@ Control Language="C#" Inherits="Welririx.Billing.AccountContacts" %>
+<wx:GroupArea ID="gaMain" runat="server" />
