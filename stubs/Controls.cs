@@ -389,7 +389,7 @@ namespace Welririx.UI.Web.Controls
 			return Add(template, false);
 		}
 
-		public Result AddLabel(Label p_Label, ControlAlignment p_Alignment, bool p_NewLine = false)
+		public Result AddLabel(Label p_Label, ControlAlignment p_Alignment, bool p_NewLine = true)
 		{
 			return Add(p_Label, p_NewLine);
 		}

@@ -27,6 +27,20 @@ namespace Welririx.Resources
 		public string FirstName { get; set; }
 
 		public string IDLast4 { get; set; }
+
+		/// <summary>
+		/// The identity of a row that holds the Identity table's columns.
+		/// </summary>
+		public static Identity FromRow(DBRow p_Row)
+		{
+			return new Identity
+			{
+				IdentityKey = p_Row.Get<int>("IdentityKey"),
+				LastName = p_Row.Get<string>("LastName"),
+				FirstName = p_Row.Get<string>("FirstName"),
+				IDLast4 = p_Row.Get<string>("IDLast4")
+			};
+		}
 	}
 
 	public interface IIdentityBanking
@@ -150,13 +164,7 @@ namespace Welririx.Resources
 			DirectDebitTransmitDate = p_Row.Get<DateTime>("DirectDebitTransmitDate");
 			EffectiveDate = p_Row.Get<DateTime>("EffectiveDate");
 			ExpireDate = p_Row.Get<DateTime>("ExpireDate");
-			Identity = new Identity
-			{
-				IdentityKey = p_Row.Get<int>("IdentityKey"),
-				LastName = p_Row.Get<string>("LastName"),
-				FirstName = p_Row.Get<string>("FirstName"),
-				IDLast4 = p_Row.Get<string>("IDLast4")
-			};
+			Identity = Identity.FromRow(p_Row);
 		}
 	}
 

@@ -57,16 +57,7 @@ namespace Welririx.Billing
 
 			m_Contacts.Clear();
 			m_Contacts.AddRange(Database.Query("SELECT i.* FROM AccountContact c JOIN Identity i ON i.IdentityKey = c.IdentityKey " +
-				"WHERE c.AccountKey = @p0 ORDER BY c.AccountContactKey", Account).Select(row => new AccountContact
-				{
-					Identity = new Identity
-					{
-						IdentityKey = row.Get<int>("IdentityKey"),
-						LastName = row.Get<string>("LastName"),
-						FirstName = row.Get<string>("FirstName"),
-						IDLast4 = row.Get<string>("IDLast4")
-					}
-				}));
+				"WHERE c.AccountKey = @p0 ORDER BY c.AccountContactKey", Account).Select(row => new AccountContact { Identity = Identity.FromRow(row) }));
 
 			return result;
 		}
