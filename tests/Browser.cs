@@ -150,7 +150,9 @@ namespace Welririx.Tests
 				"INSERT OR REPLACE INTO DirectDebitSetup VALUES (1, 5, 15, 21, 0);" +
 				"UPDATE FeatureSwitch SET IsActivated = 1;" +
 				"UPDATE IdentityBanking SET BankAccountNumber = '55554444' WHERE IdentityBankingKey = 23;" +
-				"UPDATE IdentityBanking SET BankCity = 'Springfield' WHERE IdentityBankingKey = 21;" +
+				"UPDATE IdentityBanking SET BankCity = 'Springfield', DirectDebitTransmitDate = '2026-01-05' WHERE IdentityBankingKey = 21;" +
+				"UPDATE IdentityBanking SET DirectDebitTransmitDate = '2026-03-01' WHERE IdentityBankingKey = 22;" +
+				"DELETE FROM AccountDirectDebit WHERE AccountDirectDebitKey <> 2;" +
 				"UPDATE AccountDirectDebit SET IdentityBankingKey = 21, DirectDebitCycle = 15, TransmitDate = '2026-01-05', EffectiveDate = '2026-01-10', " +
 				"ExpireDate = NULL, ExpireReason = NULL, IncludeDonation = 0, DonationAmount = 0 WHERE AccountDirectDebitKey = 2;");
 		}

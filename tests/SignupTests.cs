@@ -139,6 +139,7 @@ namespace Welririx.Tests
 			Assert.That(Db.Execute("SELECT AccountKey || ' ' || IdentityBankingKey || ' ' || DirectDebitCycle || ' ' || date(TransmitDate) || ' ' || date(EffectiveDate) || ' ' || " +
 				"date(ExpireDate) || ' ' || ExpireReason || ' ' || IncludeDonation || ' ' || DonationAmount FROM AccountDirectDebit ORDER BY AccountDirectDebitKey DESC LIMIT 1"),
 				Is.EqualTo("1001 22 21 2026-04-01 2026-06-01 2027-06-30 Moving 1 5"));
+			Assert.That(Browser.Open("AccountDirectDebitUpdateApplet", 1001), Does.Contain("Credit Union Savings # ********987"));
 		}
 
 		[Test]
@@ -163,6 +164,16 @@ namespace Welririx.Tests
 			Assert.That(Browser.Field("ebBank")["value"], Is.EqualTo("River Bank"));
 
 			Assert.That(Browser.Raise("OnClickSave", "btnSave", "ebAccountNumber", "55559999"), Does.Contain("River Bank Checking# ********9999"));
+		}
+
+		[Test]
+		public void SaveChecksTheTransmitDateOfTheUpdatedBank()
+		{
+			OpenScreenTwo("rdBank_22");
+			Browser.Raise("OnClickUpdateBankAccount", "lblUpdateBankAccount_22");
+			Browser.Raise("OnClickSave", "btnSave", "ebTransmitDate", "2026-05-01");
+
+			Assert.That(Browser.Raise("OnClickSave", "btnSave", "ebTransmit", "2026-04-01"), Does.Contain("Invalid transmit date"));
 		}
 
 		[Test]

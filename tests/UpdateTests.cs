@@ -123,6 +123,10 @@ namespace Welririx.Tests
 			Browser.Raise("OnClickUpdateBankAccount", "lblUpdateBankAccount_21");
 
 			Assert.That(Browser.Raise("OnClickSave", "btnSave", "ebCity", "Chicago"), Does.Contain("<h1>Update Direct Debit</h1>").And.Contain("Chicago, IL 62701"));
+
+			Browser.Raise("OnClickUpdateBankAccount", "lblUpdateBankAccount_21");
+			Browser.Raise("OnClickSave", "btnSave", "ebTransmitDate", "2026-02-01");
+			Assert.That(Browser.Raise("OnClickSave", "btnSave", "ebTransmit", "2026-01-20"), Does.Contain("Invalid transmit date"));
 		}
 	}
 }

@@ -73,13 +73,13 @@ namespace Welririx.Billing
 		public decimal DonationAmount { get; set; }
 
 		/// <summary>
-		/// Loads the Direct Debit of Account.AccountKey and its bank account; none: a no-data-found Result.
+		/// Loads the latest Direct Debit of Account.AccountKey and its bank account; none: a no-data-found Result.
 		/// </summary>
 		public Result Load()
 		{
 			Result result = Result.Success;
 
-			DBRow row = Database.Query("SELECT * FROM AccountDirectDebit WHERE AccountKey = @p0 ORDER BY AccountDirectDebitKey", Account.AccountKey).FirstOrDefault();
+			DBRow row = Database.Query("SELECT * FROM AccountDirectDebit WHERE AccountKey = @p0 ORDER BY AccountDirectDebitKey DESC", Account.AccountKey).FirstOrDefault();
 			if (row != null)
 			{
 				AccountDirectDebitKey = row.Get<int>("AccountDirectDebitKey");

@@ -816,6 +816,9 @@ namespace Welririx.Billing
 
 			if (bRefresh)
 			{
+				IAccountDirectDebit compAccountDD = (IAccountDirectDebit)this.CompList.GetByID(m_CompId_AccountDirectDebit);
+				result += compAccountDD.IdentityBankingInformation.LoadByKey();
+
 				string strCurrentPage = Welririx.Core.Converter.CastToString(this.GetStateValue(m_Sate_CurrentPage));
 				result += this.SetCurrentPage(strCurrentPage);
 			}

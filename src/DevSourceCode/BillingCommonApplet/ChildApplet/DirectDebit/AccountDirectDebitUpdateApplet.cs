@@ -1012,6 +1012,8 @@ namespace Welririx.Billing
             }
             if (refresh)
             {
+                IAccountDirectDebit iAccountDD = CompList.GetByID(m_CompId_AccountDirectDebit) as IAccountDirectDebit;
+                result += iAccountDD.IdentityBankingInformation.LoadByKey();
                 string strCurrentPage = Converter.CastToString(this.GetStateValue(m_Sate_CurrentPage));
                 result += this.SetCurrentPage(strCurrentPage);
             }
