@@ -730,8 +730,7 @@ namespace Welririx.Billing
 			{
 				if (compAccountDD.IdentityBankingInformation.IdentityBankingKey > 1)
 				{
-					string strPageName = m_Page_SignupScreenTwo;
-					result += this.SetCurrentPage(strPageName);
+					result += this.SetCurrentPage(m_Page_SignupScreenTwo);
 				}
 				else
 				{
@@ -751,8 +750,7 @@ namespace Welririx.Billing
 		{
 			Result result = Result.Success;
 
-			string strPageName = m_Page_SignupScreenOne;
-			result += this.SetCurrentPage(strPageName);
+			result += this.SetCurrentPage(m_Page_SignupScreenOne);
 
 			return result;
 		}

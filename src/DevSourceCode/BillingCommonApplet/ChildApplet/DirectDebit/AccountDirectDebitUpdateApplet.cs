@@ -466,7 +466,7 @@ namespace Welririx.Billing
                                                         new String[]{
                                                     iIdentityBanking.Identity.LastName, 
                                                     iIdentityBanking.Identity.FirstName, 
-                                                    iIdentityBanking.Identity.IDLast4});;
+                                                    iIdentityBanking.Identity.IDLast4});
                                         lblName.Width = Unit.Pixel(m_Width);
                                         result += dgGroupArea.AddLabel(lblName, DynamicGUI.ControlAlignment.Default);
 
@@ -887,8 +887,7 @@ namespace Welririx.Billing
         public Core.Result OnClickSelectBankAccount()
         {
             Core.Result result = Core.Result.Success;
-            String strCurrentPage = m_Page_SelectBankAccount;
-            result += this.SetCurrentPage(strCurrentPage);
+            result += this.SetCurrentPage(m_Page_SelectBankAccount);
             return result;
         }
 
@@ -934,8 +933,7 @@ namespace Welririx.Billing
                         iAccountDD.EffectiveDate = iAccountDD.IdentityBankingInformation.EffectiveDate;
                     }
 
-                    String strCurrentPage = m_Page_Update;
-                    result += this.SetCurrentPage(strCurrentPage);
+                    result += this.SetCurrentPage(m_Page_Update);
                 }
                 else
                 {
