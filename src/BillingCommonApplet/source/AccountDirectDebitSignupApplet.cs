@@ -482,7 +482,7 @@ namespace Welririx.Billing
 						}
 						else
 						{
-							result += this.DisplayMessage(m_Msg_NoContact);
+							result += new Result(this, ErrorCodes.FAILEDOperation, ResultSeverity.Error, "AccountContacts view is not swapped in RenderSignupScreenTwo().");
 						}
 					}
 				}
@@ -674,7 +674,7 @@ namespace Welririx.Billing
 
 			if (nCycle != NullDefault.IntDefault)
 			{
-				if (nCycle == 1 || nCycle == 21)
+				if (nCycle == 1 || nCycle == 21 || nCycle == 31)
 				{
 					sDay = nCycle.ToString() + "st";
 				}

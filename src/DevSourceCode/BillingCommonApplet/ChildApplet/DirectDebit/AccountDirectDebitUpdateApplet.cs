@@ -588,7 +588,7 @@ namespace Welririx.Billing
                         }
                         else
                         {
-                            result += DisplayMessage(m_Msg_NoContact);
+                            result += new Core.Result(this, Core.Error.FAILED_OPERATION, ResultSeverity.Error, "AccountContacts view is not swapped in RenderPageUpdate().");
                         }
                     }
                 }
@@ -854,7 +854,7 @@ namespace Welririx.Billing
 
             if (nCycle != NullDefault.IntDefault)
             {
-                if (nCycle == 1 || nCycle == 21)
+                if (nCycle == 1 || nCycle == 21 || nCycle == 31)
                 {
                     strCycle = nCycle.ToString() + "st";
                 }
